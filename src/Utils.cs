@@ -39,9 +39,9 @@ namespace ZALRONEX.MPO
             }
             catch (Exception ex)
             {
-                // A parse error is swallowed and whatever was collected so far, often an empty
-                // list, is returned.
+                // A parse error is printed and passed on to the caller.
                 Console.WriteLine(ex.Message);
+                throw;
             }
             return allFields;
         }

@@ -145,10 +145,15 @@ namespace ZALRONEX.MPO
                             RegistryKey rk5 = rk4.OpenSubKey(s2);
                             RegistryKey rk6 = rk5.OpenSubKey("Device Parameters");
                             comports.Add((string)rk6.GetValue("PortName"));
+                            rk6.Close();
+                            rk5.Close();
                         }
+                        rk4.Close();
                     }
                 }
+                rk3.Close();
             }
+            rk2.Close();
             return comports;
         }
         /// <summary>

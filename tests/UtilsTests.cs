@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
+using Microsoft.VisualBasic.FileIO;
 using Xunit;
 
 namespace ZALRONEX.MPO.Tests
@@ -12,8 +13,8 @@ namespace ZALRONEX.MPO.Tests
         public void ParseFieldsReadsTheFirstRecordAndDropsEmptyFields()
         {
             Assert.Equal(new[] { "a", "b,c", "d" }, Utils.parseFields("a, \"b,c\" ,,d\r\ne,f", new[] { "," }));
-            // An unclosed quote is a parse error, swallowed into an empty list.
-            Assert.Empty(Utils.parseFields("\"a,b", new[] { "," }));
+            // An unclosed quote is a parse error, passed on to the caller.
+            Assert.Throws<MalformedLineException>(() => Utils.parseFields("\"a,b", new[] { "," }));
         }
 
         [Fact]
