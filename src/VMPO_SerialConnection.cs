@@ -4,8 +4,6 @@ using System.IO.Ports;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
-using System.Linq;
-using System.ComponentModel.Design;
 
 namespace ZALRONEX.MPO
 {
@@ -83,7 +81,7 @@ namespace ZALRONEX.MPO
                     _serial.DataBits = 8;
                     _serial.Parity = Parity.None;
                     _serial.ReadBufferSize = 16384;
-                    _serial.Encoding = System.Text.Encoding.UTF8;
+                    _serial.Encoding = Encoding.UTF8;
                     _serial.ReadTimeout = 5000;
                     _serial.NewLine = "\r\n";
                     _serial.Open();
