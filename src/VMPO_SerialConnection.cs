@@ -59,11 +59,11 @@ namespace ZALRONEX.MPO
         private bool tryAddDevice()
         {
             string[] ports = SerialPort.GetPortNames();
-            List<string> screwdriversOnThisMachine = comPortNames(_id);
+            List<string> devicePorts = comPortNames(_id);
             // Registry entries can list ports for devices that are not attached, so only names
             // also reported by GetPortNames count. The first match is opened.
             foreach (string port in ports)
-                if (screwdriversOnThisMachine.Contains(port))
+                if (devicePorts.Contains(port))
                 {
                     // Any open port is closed before a new one is created, so a rescan never
                     // leaves two handles.
@@ -124,34 +124,33 @@ namespace ZALRONEX.MPO
             // accepts a key like "VID_158E&PID_0805". Case is ignored.
             string pattern = string.Format("^VID_{0}.PID_{1}", id.VID, id.PID);
 
-            Regex _rx = new Regex(pattern, RegexOptions.IgnoreCase);
+            Regex rx = new Regex(pattern, RegexOptions.IgnoreCase);
             List<string> comports = new List<string>();
-            RegistryKey rk1 = Registry.LocalMachine;
-            RegistryKey rk2 = rk1.OpenSubKey("SYSTEM\\CurrentControlSet\\Enum");
+            RegistryKey enumKey = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Enum");
             // This walks the Enum keys by bus, then device ID, then instance, and takes "Device
             // Parameters\PortName" from each matching instance.
-            foreach (string s3 in rk2.GetSubKeyNames())
+            foreach (string bus in enumKey.GetSubKeyNames())
             {
-                RegistryKey rk3 = rk2.OpenSubKey(s3);
-                foreach (string s in rk3.GetSubKeyNames() )
+                RegistryKey busKey = enumKey.OpenSubKey(bus);
+                foreach (string device in busKey.GetSubKeyNames() )
                 {
-                    if (_rx.Match(s).Success)
+                    if (rx.Match(device).Success)
                     {
-                        RegistryKey rk4 = rk3.OpenSubKey(s);                       
-                        foreach (string s2 in rk4.GetSubKeyNames())
+                        RegistryKey deviceKey = busKey.OpenSubKey(device);                       
+                        foreach (string instance in deviceKey.GetSubKeyNames())
                         {
-                            RegistryKey rk5 = rk4.OpenSubKey(s2);
-                            RegistryKey rk6 = rk5.OpenSubKey("Device Parameters");
-                            comports.Add((string)rk6.GetValue("PortName"));
-                            rk6.Close();
-                            rk5.Close();
+                            RegistryKey instanceKey = deviceKey.OpenSubKey(instance);
+                            RegistryKey parametersKey = instanceKey.OpenSubKey("Device Parameters");
+                            comports.Add((string)parametersKey.GetValue("PortName"));
+                            parametersKey.Close();
+                            instanceKey.Close();
                         }
-                        rk4.Close();
+                        deviceKey.Close();
                     }
                 }
-                rk3.Close();
+                busKey.Close();
             }
-            rk2.Close();
+            enumKey.Close();
             return comports;
         }
         /// <summary>
