@@ -74,7 +74,6 @@ namespace ZALRONEX.MPO
                     }
                     _serial = new SerialPort(port);
                     
-                    _serial.ReadBufferSize = 100000;
                     _serial.DtrEnable = true;
                     _serial.Handshake = Handshake.None;
                     _serial.StopBits = StopBits.One;
