@@ -82,7 +82,6 @@ namespace ZALRONEX.MPO
 
         public static short ParseShort(string value, short divider)
         {
-            short result = 0;
             decimal ipValue = decimal.Zero;
             bool success = decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out ipValue);
             if (success)
@@ -90,8 +89,7 @@ namespace ZALRONEX.MPO
                 ipValue = Math.Round(ipValue, 2);
                 // The value is rounded to two places before scaling, e.g. "-3.456" with divider
                 // 100 gives -346; results beyond the short range are not checked.
-                result = (short)(ipValue * divider);
-                return result;
+                return (short)(ipValue * divider);
             }
             else
             {
@@ -102,14 +100,12 @@ namespace ZALRONEX.MPO
         public static float Parsefloat(string value)
         {
             double ipValue = 0;
-            float result = 0;
             bool success = double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out ipValue);
             if (success)
             {
                 // The cast to float can lose precision, and values beyond the float range become
                 // infinity.
-                result = (float)ipValue;
-                return result;
+                return (float)ipValue;
             }
             else
             {
@@ -119,7 +115,6 @@ namespace ZALRONEX.MPO
 
         public static int Parseint(string value)
         {
-            int result = 0;
             decimal ipValue = decimal.Zero;
             bool success = decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out ipValue);
             if (success)
@@ -127,8 +122,7 @@ namespace ZALRONEX.MPO
                 ipValue = Math.Round(ipValue, 2);
                 // Scales by 10 after rounding to two places, so "1.27" gives 12 and the second
                 // decimal is truncated.
-                result = (int)(ipValue * 10);
-                return result;
+                return (int)(ipValue * 10);
             }
             else
             {

@@ -110,8 +110,7 @@ namespace ZALRONEX.MPO
         {
             // This waits up to 5000 ms, then throws TimeoutException. The "\r\n" terminator is
             // stripped.
-            string buffer = _serial.ReadLine();
-            return buffer;
+            return _serial.ReadLine();
         }    
         public override bool IsConnected
         {
