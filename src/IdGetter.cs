@@ -19,7 +19,7 @@ namespace ZALRONEX.MPO
                 if (s.Trim() != string.Empty)
                 {
                     string id = s.Replace("\"", string.Empty);
-                    int separator = id.LastIndexOfAny(new char[] { '.' });
+                    int separator = id.LastIndexOf('.');
                     // An identifier with no dot gives -1 here and Substring throws.
                     string key = id.Substring(0, separator);
                     string element = id.Substring(separator + 1).Trim();
@@ -53,11 +53,11 @@ namespace ZALRONEX.MPO
         public List<KeyValuePair<string, string>> GetAllKeyValueCombination()
         {
             List<KeyValuePair<string, string>> keyValues = new List<KeyValuePair<string, string>>();
-            foreach (string s in mDictionary.Keys)
+            foreach (string key in mDictionary.Keys)
             {
-                foreach (string s2 in mDictionary[s])
+                foreach (string element in mDictionary[key])
                 {
-                    keyValues.Add(new KeyValuePair<string, string>(s, s2.Trim()));
+                    keyValues.Add(new KeyValuePair<string, string>(key, element.Trim()));
                 }
             }
             return keyValues;
