@@ -274,19 +274,19 @@ namespace ZALRONEX.MPO
                 
                 if (i < maps.Length - 1) {
                     nextMap = maps[i + 1].Split(',');
-                    string curMap2 = nextMap[0];
+                    string value = nextMap[0];
                     // When the next part has more than two comma fields, the value is treated as a
                     // list and everything before that part's last comma is kept; the final part is
                     // kept whole.
                     if (nextMap.Length > 2)
                     {
                         if (i + 2 < maps.Length)
-                            curMap2 = maps[i + 1].Remove(maps[i+1].LastIndexOf(','));
+                            value = maps[i + 1].Remove(maps[i+1].LastIndexOf(','));
                         else if (i + 2 == maps.Length)
-                            curMap2 = maps[i + 1];
+                            value = maps[i + 1];
                     }
                     // A repeated key throws ArgumentException.
-                    map.Add(curMap[curMap.Length - 1], curMap2);                
+                    map.Add(curMap[curMap.Length - 1], value);                
                 }                
             }
             return map;
